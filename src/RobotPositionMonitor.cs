@@ -11,6 +11,8 @@ using BelneVel.KRCModel;
 
 namespace BelneVel.RobotPositionMonitor
 {
+	using KinematicsModel = BelneVel.KinematicsModel.KinematicsModel;
+
 	/// <summary>
 	/// DIPlugIn - class for plugin RobotPositionMonitor.
 	/// </summary>
@@ -555,6 +557,7 @@ namespace BelneVel.RobotPositionMonitor
 			for (int slave = 0; slave < slaves.Length; slave++)
 			{
 				slaves[slave].IncrementsChanged += new System.EventHandler(this.OnIncrementPositionChanged);
+				this.StartDataRefreshSlaves(slaves[slave].Slaves);
 			}
 		}
 
@@ -588,6 +591,7 @@ namespace BelneVel.RobotPositionMonitor
 			for (int slave = 0; slave < slaves.Length; slave++)
 			{
 				slaves[slave].IncrementsChanged -= new System.EventHandler(this.OnIncrementPositionChanged);
+				this.StopDataRefreshSlaves(slaves[slave].Slaves);
 			}
 		}
 
