@@ -38,9 +38,7 @@ namespace BelneVel.PlugIn
 	{
 		public PlugInQualityAttribute(PlugInRole role)
 		{
-			this.Role = role;
 		}
-		public PlugInRole Role { get; private set; }
 		public PlugInLoadingType LoadingType { get; set; }
 		public bool CanUnLoad { get; set; }
 	}
@@ -53,9 +51,7 @@ namespace BelneVel.PlugIn
 	{
 		public PlugInPlacementAttribute(DispPlacement placement)
 		{
-			this.Placement = placement;
 		}
-		public DispPlacement Placement { get; private set; }
 		public DispMode DisplayMode { get; set; }
 		public CmdBarMode CommandBarMode { get; set; }
 	}
