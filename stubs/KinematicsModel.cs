@@ -204,6 +204,7 @@ namespace BelneVel.KinematicsModel
 			List<Drive> drives = new List<Drive>();	// the last drive read on each level
 			ToolBaseData tool = null;
 			ToolBaseData currentBase = null;
+			Position position = RobotVariables.posAct.Value;
 			foreach (string line in File.ReadAllLines(path))
 			{
 				string[] word = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -235,7 +236,6 @@ namespace BelneVel.KinematicsModel
 				}
 				else if (word[0] == "pos")
 				{
-					Position position;
 					position.X = Number(word[1]);
 					position.Y = Number(word[2]);
 					position.Z = Number(word[3]);
@@ -244,9 +244,9 @@ namespace BelneVel.KinematicsModel
 					position.C = Number(word[6]);
 					position.Status = int.Parse(word[7]);
 					position.Turn = int.Parse(word[8]);
-					RobotVariables.posAct.Update(position);
 				}
 			}
+			RobotVariables.posAct.Update(position);
 			ToolBaseModel.Instance.Update(tool, currentBase);
 			KinematicsModel.Instance.Update(axes.ToArray());
 		}
