@@ -791,7 +791,7 @@ namespace BelneVel.RobotPositionMonitor
 		private void OnPosActChanged(object sender, System.EventArgs ea)
 		{
 			// Base 2 gives the bit pattern without leading zeros, for example a status of 2 gives
-			// "10", which TrimBinary pads to "010".
+			// "10", which PadBinary pads to "010".
 			string status = System.Convert.ToString(robotVar.PosAct.Value.Status, 2);
 			string turn   = System.Convert.ToString(robotVar.PosAct.Value.Turn, 2);
 			// Rows are addressed by fixed index, so this depends on the row order built in
@@ -803,8 +803,8 @@ namespace BelneVel.RobotPositionMonitor
 			listView.Items[8].SubItems[this.posValue].Text = String.Format("{0:F2}", this.robotVar.PosAct.Value.A);
 			listView.Items[9].SubItems[this.posValue].Text = String.Format("{0:F2}", this.robotVar.PosAct.Value.B);
 			listView.Items[10].SubItems[this.posValue].Text = String.Format("{0:F2}", this.robotVar.PosAct.Value.C);
-			listView.Items[12].SubItems[this.posValue].Text = TrimBinary(status, 3);
-			listView.Items[13].SubItems[this.posValue].Text = TrimBinary(turn, 6);
+			listView.Items[12].SubItems[this.posValue].Text = PadBinary(status, 3);
+			listView.Items[13].SubItems[this.posValue].Text = PadBinary(turn, 6);
 		}
 
 		private void OnToolChanged(object sender, System.EventArgs ea)
@@ -957,7 +957,7 @@ namespace BelneVel.RobotPositionMonitor
 		/// Pads on the left with zeros up to the given length; a longer value is returned
 		/// unchanged, never cut. For example "101" with length 6 gives "000101".
 		/// </summary>
-		private static string TrimBinary(string val, int length)
+		private static string PadBinary(string val, int length)
 		{
 			while (val.Length < length)
 			{
