@@ -1,4 +1,4 @@
-// Tests of the plug-in's jobs, each through the plug-in as the example host joins it, on a robot state
+// Tests of what the plug-in does, each through the plug-in as the example host joins it, on a robot state
 // file of the test's own.
 using System;
 using System.IO;
